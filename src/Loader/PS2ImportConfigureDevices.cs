@@ -356,9 +356,7 @@ namespace ATV71SystemCommonServices.Loader
 
             catch (System.Exception)
             {
-                // Any failure during the import still reports success, as true is returned here as
-                // well.
-                success = true;
+                success = false;
             }
 
             return new object[] { success };

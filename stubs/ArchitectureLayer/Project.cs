@@ -124,16 +124,15 @@ namespace ArchitectureLayer.Architecture
         private static void AddFile(ParametersManagerBrick manager, string[] words, byte[] content)
         {
             Ps2ParametersManagerBrick ps2 = manager as Ps2ParametersManagerBrick;
-            Ps2ParametersManagerBrick.eConfId? active = ps2?.ActiveConfiguration;
-            if (words.Length > 5)
+            if (words.Length <= 5)
             {
-                ps2.SetActiveConfiguration(Enum.Parse<Ps2ParametersManagerBrick.eConfId>(words[5]));
+                manager.GetModel(words[2]).SetFileContent(words[3], words[4], content);
+                return;
             }
+            Ps2ParametersManagerBrick.eConfId active = ps2.ActiveConfiguration;
+            ps2.SetActiveConfiguration(Enum.Parse<Ps2ParametersManagerBrick.eConfId>(words[5]));
             manager.GetModel(words[2]).SetFileContent(words[3], words[4], content);
-            if (active.HasValue)
-            {
-                ps2.SetActiveConfiguration(active.Value);
-            }
+            ps2.SetActiveConfiguration(active);
         }
 
         private static void ReadDriveLine(Kernel kernel, string[] words, string value)
