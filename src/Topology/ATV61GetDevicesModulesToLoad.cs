@@ -158,10 +158,12 @@ namespace ATV71SystemCommonServices.Topology
             new drivePair("Atv61Dtm.Drive.V1.8IEXX.S387",      new drivePair.DriveConfiguration(DriveV18_S387)),
             new drivePair("Atv61Dtm.Drive.V2.1IEXX.S387",      new drivePair.DriveConfiguration(DriveV21_S387)),
             new drivePair("Atv61Dtm.Drive.V5.8IEXX.S387",      new drivePair.DriveConfiguration(DriveV58_S387)),
+            new drivePair("Atv61Dtm.Drive.V6.6IEXX.S387",      new drivePair.DriveConfiguration(DriveV66_S387)),
             new drivePair("Atv61Dtm.Drive.V1.5IEXX.S387.Standard",      new drivePair.DriveConfiguration(DriveV15_S387_Standard)),
             new drivePair("Atv61Dtm.Drive.V1.8IEXX.S387.Standard",      new drivePair.DriveConfiguration(DriveV18_S387_Standard)),
             new drivePair("Atv61Dtm.Drive.V2.1IEXX.S387.Standard",      new drivePair.DriveConfiguration(DriveV21_S387_Standard)),
             new drivePair("Atv61Dtm.Drive.V5.8IEXX.S387.Standard",      new drivePair.DriveConfiguration(DriveV58_S387_Standard)),
+            new drivePair("Atv61Dtm.Drive.V6.6IEXX.S387.Standard",      new drivePair.DriveConfiguration(DriveV66_S387_Standard)),
         };
 
         /// <summary>
@@ -1073,8 +1075,7 @@ namespace ATV71SystemCommonServices.Topology
         }
 
         /// <summary>
-        /// Builds a candidate for the 6.6 S387 firmware; driveTab lists no entry that calls it, so
-        /// it is never registered.
+        /// Builds the candidate for the 6.6 S387 firmware, registered in driveTab.
         /// </summary>
         private static IEnumerable DriveV66_S387()
         {
