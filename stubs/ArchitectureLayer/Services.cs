@@ -67,19 +67,12 @@ namespace ArchitectureLayer.Services
 
     public abstract class AsynchronousService
     {
-        protected readonly IServiceOwner owner;
-        protected readonly Kernel kernel;
-
         protected AsynchronousService(string id, IServiceOwner owner)
         {
             Id = id;
-            this.owner = owner;
-            kernel = owner.Kernel;
         }
 
         public string Id { get; }
-
-        public IServiceOwner Owner => owner;
 
         /// <summary>What the service kept when it ended.</summary>
         public object[] Result { get; protected set; }

@@ -95,7 +95,8 @@ namespace ParametersManager.Architecture
         public bool FileExists(string name, string version) => files.ContainsKey(FileKey(name, version));
     }
 
-    internal class Configuration : IConfiguration
+    /// <summary>A configuration or a parameter: what lies under a path prefix.</summary>
+    internal class Configuration : IConfiguration, IParameter
     {
         private readonly ParametersManagerBrick manager;
         private readonly string prefix;
@@ -109,24 +110,12 @@ namespace ParametersManager.Architecture
         public IParameter GetParameter(string id)
         {
             string parameterPrefix = prefix + "PRM#" + id + "|";
-            return manager.HasPathsUnder(parameterPrefix) ? new Parameter(manager, parameterPrefix) : null;
+            return manager.HasPathsUnder(parameterPrefix) ? new Configuration(manager, parameterPrefix) : null;
         }
 
         public IExtendedAttribute GetAttribute(string name) => manager.GetAttribute(prefix + "ATB#" + name) as IExtendedAttribute;
-    }
 
-    internal class Parameter : IParameter
-    {
-        private readonly ParametersManagerBrick manager;
-        private readonly string prefix;
-
-        public Parameter(ParametersManagerBrick manager, string prefix)
-        {
-            this.manager = manager;
-            this.prefix = prefix;
-        }
-
-        public IAttribute GetAttribute(string name) => manager.GetAttribute(prefix + "ATB#" + name);
+        IAttribute IParameter.GetAttribute(string name) => GetAttribute(name);
     }
 }
 

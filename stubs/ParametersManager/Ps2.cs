@@ -29,8 +29,6 @@ namespace Ps2ParametersManager
 
         public eConfId ActiveConfiguration { get; private set; } = eConfId.RAM;
 
-        public bool ConsistencyEnabled { get; private set; } = true;
-
         public override string FilesConfiguration => ActiveConfiguration.ToString();
 
         public void SetActiveConfiguration(eConfId configuration)
@@ -39,17 +37,9 @@ namespace Ps2ParametersManager
             Trace.WriteLine($"{Name} active configuration {configuration}");
         }
 
-        public void DisableConsistency()
-        {
-            ConsistencyEnabled = false;
-            Trace.WriteLine($"{Name} consistency off");
-        }
+        public void DisableConsistency() => Trace.WriteLine($"{Name} consistency off");
 
-        public void EnableConsistency()
-        {
-            ConsistencyEnabled = true;
-            Trace.WriteLine($"{Name} consistency on");
-        }
+        public void EnableConsistency() => Trace.WriteLine($"{Name} consistency on");
 
         public void UpdateParameters() => Trace.WriteLine($"{Name} parameters updated");
     }
