@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Services;
-using Example;
 using Xunit;
 using static Tests.Fixture;
 
