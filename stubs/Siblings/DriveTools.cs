@@ -91,14 +91,11 @@ namespace ATV71Dtm.Drive.DeviceServices.Common.Tools
         {
             public UmasFileDescriptor(string name, byte idType, byte idSubType, byte idVersion, byte idSubVersion)
             {
-                Name = name;
                 IdType = idType;
                 IdSubType = idSubType;
                 IdVersion = idVersion;
                 IdSubVersion = idSubVersion;
             }
-
-            public string Name { get; }
 
             public byte IdType { get; }
 
@@ -112,20 +109,18 @@ namespace ATV71Dtm.Drive.DeviceServices.Common.Tools
         }
     }
 
-    public class CanOpenPhysicalLayer
+    /// <summary>A connection of its own to the drive, opened and closed by its holder.</summary>
+    public abstract class DriveConnection
     {
-        private readonly PhysicalDrive drive;
-        private bool connected;
+        protected readonly PhysicalDrive drive;
+        protected bool connected;
 
-        public CanOpenPhysicalLayer(IDeviceBrick device)
+        protected DriveConnection(IServiceOwner owner)
         {
-            drive = device.Kernel.Drive;
+            drive = owner.Kernel.Drive;
         }
 
-        public bool Connect() => connected = drive.Open();
-
-        /// <summary>The object's value, null when the drive has no such object.</summary>
-        public ushort? UploadUInt16Parameter(uint address) => connected ? drive.Read(address) : null;
+        protected bool Open() => connected = drive.Open();
 
         public void Disconnect()
         {
@@ -136,36 +131,37 @@ namespace ATV71Dtm.Drive.DeviceServices.Common.Tools
             }
         }
     }
+
+    public class CanOpenPhysicalLayer : DriveConnection
+    {
+        public CanOpenPhysicalLayer(IDeviceBrick device) : base(device)
+        {
+        }
+
+        public bool Connect() => Open();
+
+        /// <summary>The object's value, null when the drive has no such object.</summary>
+        public ushort? UploadUInt16Parameter(uint address) => connected ? drive.Read(address) : null;
+    }
 }
 
 namespace RsxDtm.OB.DeviceServices
 {
-    public class OBServiceTools
-    {
-        private readonly PhysicalDrive drive;
-        private bool connected;
+    using ATV71Dtm.Drive.DeviceServices.Common.Tools;
 
-        public OBServiceTools(IServiceOwner owner)
+    public class OBServiceTools : DriveConnection
+    {
+        public OBServiceTools(IServiceOwner owner) : base(owner)
         {
-            drive = owner.Kernel.Drive;
         }
 
-        public bool ConnectForATVIMC() => connected = drive.Open();
+        public bool ConnectForATVIMC() => Open();
 
         /// <summary>Consecutive registers, null when not connected or when one is unknown.</summary>
         public ushort[] ReadMultipleParameters(ushort address, ushort count)
         {
             ushort?[] values = Enumerable.Range(address, count).Select(a => connected ? drive.Read((uint)a) : null).ToArray();
             return values.All(v => v.HasValue) ? values.Select(v => v.Value).ToArray() : null;
-        }
-
-        public void Disconnect()
-        {
-            if (connected)
-            {
-                drive.Close();
-                connected = false;
-            }
         }
     }
 }
