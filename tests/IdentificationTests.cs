@@ -24,11 +24,12 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("VGP-1;ATV71HU22N4Z;0107", 1)]
-        [InlineData("VGP-1;ATV71HU75N4Z;0201", 0)]
-        public void CheckReferenceRefusesAnUnsupportedFirmwareOrReference(string identification, int errors)
+        [InlineData("VGP-1;ATV71HU22N4Z;0107", 1, "")]
+        [InlineData("VGP-1;ATV71HU75N4Z;0201", 0, "")]
+        [InlineData("VGP-1;ATV71HU22N4Z;0201", 0, "drive offline\n")]
+        public void CheckReferenceRefusesAnUnsupportedOrUnreadDrive(string identification, int errors, string registers)
         {
-            Kernel kernel = Drive(identification: identification);
+            Kernel kernel = Drive(identification: identification, registers: registers);
             Assert.Equal(new object[] { false }, Run(kernel, "CheckReference"));
             Assert.Equal(Enumerable.Repeat((ErrorLevel.HARMLESS, "The firmware version of the connected drive is not supported."), errors), kernel.ServicesManager.Errors);
             Assert.Equal(0, kernel.Drive.OpenSessions);
@@ -74,7 +75,7 @@ namespace Tests
             Assert.Equal(new object[] { true }, Run(kernel, "UpdateFromPhysical"));
             Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, IdentificationFile(kernel, "16.0.0.0 Temp"));
             Assert.Equal("ATV61HU22S6X", Attribute(kernel, Temp + "DisplayedReference"));
-            Assert.Equal("XX X8 9A BCD EF0", Attribute(kernel, Temp + "Internal Card 1 Info.SerialNumber"));
+            Assert.Equal("XX X89A BCD EF0", Attribute(kernel, Temp + "Internal Card 1 Info.SerialNumber"));
             Assert.Equal("V2.3IEXX.Size5A", Attribute(kernel, Temp + "Version"));
             Assert.Equal("ATV61HU22S6X", Attribute(kernel, Temp + "Reference"));
             Assert.Equal("ATV61HU22S6X", Attribute(kernel, Temp + "Reference_Size5A"));
@@ -90,7 +91,7 @@ namespace Tests
             Assert.Equal(new object[] { true }, Run(kernel, "UpdateFromPhysical"));
             Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, IdentificationFile(kernel, "16.0.0.0 Current"));
             Assert.Null(IdentificationFile(kernel, "16.0.0.0 Temp"));
-            Assert.Equal("XX X8 9A BCD EF0", Attribute(kernel, Current + "Internal Card 1 Info.SerialNumber"));
+            Assert.Equal("XX X89A BCD EF0", Attribute(kernel, Current + "Internal Card 1 Info.SerialNumber"));
             Assert.Equal("", Attribute(kernel, Current + "Version"));
             Assert.Equal("", Attribute(kernel, Current + "Reference"));
             Assert.Equal("", Attribute(kernel, Temp + "DisplayedReference"));

@@ -67,9 +67,9 @@ namespace ATV71SystemCommonServices.CommonIdentification
                 ServiceTools._ResetGlobalCommunicationLoss(kernel);
 
                 CommunicationServiceTools.Connect();
-                // If the connection fails, the result from the CANopen check is returned
-                // unchanged. That result can still be true even though no reference or version was
-                // read.
+                // Nothing is supported until a reference and version have been read: a failed
+                // connection or a null identification gives false.
+                isItCanOpen = false;
                 if (CommunicationServiceTools.IsConnected)
                 {
                     try
@@ -77,8 +77,7 @@ namespace ATV71SystemCommonServices.CommonIdentification
                         //Get the product reference and Product version.
                         String[] zallanexIdentification = ZallanexIdentification();
 
-                        // A null identification leaves isItCanOpen as it was, which can still be
-                        // true. Only an array of the wrong length forces false.
+                        // Only an array of three entries is checked further.
                         if (zallanexIdentification != null)
                         {
                             // The three entries are, in order: VGP or vendor string, product
@@ -120,10 +119,11 @@ namespace ATV71SystemCommonServices.CommonIdentification
                                 isItCanOpen = false;
                         }
                     }
-                    catch (Exception)
+                    catch (Exception e)
                     {
                         // Any exception during identification, such as a null attribute or a bad
-                        // cast, counts as not supported and is not reported.
+                        // cast, counts as not supported and is logged.
+                        communicationDebugLogger.Error("Identification of the connected drive failed.", e);
                         isItCanOpen = false;
 
                     }
@@ -244,10 +244,10 @@ namespace ATV71SystemCommonServices.CommonIdentification
 
             foreach (string item in deviceReferences)
             {
-                // Catalog entries use "*" as a wildcard. "ATV71H*" becomes the regex "ATV71H.*".
-                // The pattern is not anchored, so it can match anywhere in the reference. Other
-                // regex characters in an entry are interpreted as regex, not as literal text.
-                string replacedString = item.Replace("*", ".*");
+                // Catalog entries use "*" as a wildcard. "ATV71H*" becomes the regex "^ATV71H.*$".
+                // The pattern must match the whole reference, and other characters of an entry are
+                // literal text.
+                string replacedString = "^" + System.Text.RegularExpressions.Regex.Escape(item).Replace(@"\*", ".*") + "$";
                 var regex = new System.Text.RegularExpressions.Regex(replacedString);
 
                 //  Make sure there is a match, using the overloaded Match.Success function.

@@ -377,7 +377,7 @@ namespace ATV71SystemCommonServices.CommonIdentification
                 // "ABCDEFGHIJKLMNOP" gives "XX XHIJ KLM NOP".
                 if (serialNumberSb.Length >= 16)
                 {
-                    string serialNumber = string.Format(CultureInfo.InvariantCulture, "XX X{0} {1}{2} {3}{4}{5} {6}{7}{8}", serialNumberSb[7], serialNumberSb[8], serialNumberSb[9],
+                    string serialNumber = string.Format(CultureInfo.InvariantCulture, "XX X{0}{1}{2} {3}{4}{5} {6}{7}{8}", serialNumberSb[7], serialNumberSb[8], serialNumberSb[9],
                         serialNumberSb[10], serialNumberSb[11], serialNumberSb[12],
                         serialNumberSb[13], serialNumberSb[14], serialNumberSb[15]
                     );
