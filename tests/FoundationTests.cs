@@ -64,6 +64,11 @@ namespace Tests
 
             Run(kernel, "SetControlParameters", xml);
             Assert.Single(kernel.ServicesManager.Events);
+
+            Kernel withSubService = Load(System + $"extra SystemDeviceModule {Tag} = Old\nextra SystemDeviceModule {Stored} =\ninternal SetCurrentControlParameters = set\n");
+            Assert.Equal(new object[] { "set" }, Run(withSubService, "SetControlParameters", xml));
+            Assert.Equal(("", "Old"), (Extra(withSubService, Stored), Extra(withSubService, Tag)));
+            Assert.Empty(withSubService.ServicesManager.Events);
         }
 
         [Fact]

@@ -58,9 +58,12 @@ namespace ATV71SystemCommonServices.ControlParametersServices
                         {
                             dtmTagValue = dtmTagValue.Remove(maxEncLength);
                         }
-                        // If the tag attribute is missing, the template is left unformatted and
-                        // still contains {0}.
-                        controlParameters = string.Format(controlParameters, dtmTagValue);
+                        // The tag is escaped, as it goes into XML attribute values.
+                        controlParameters = string.Format(controlParameters, System.Security.SecurityElement.Escape(dtmTagValue));
+                    }
+                    else
+                    {
+                        controlParameters = string.Format(controlParameters, "");
                     }
                 }
                 else

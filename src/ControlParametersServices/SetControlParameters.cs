@@ -38,11 +38,12 @@ namespace ATV71SystemCommonServices.ControlParametersServices
             object[] result;
             try
             {
-                // When the sub service is registered its result is overwritten further down, so
-                // the caller always receives a single empty string on success.
+                // A registered sub service fully replaces the default storage, and its result is
+                // returned.
                 if (sm.SynchronousServiceRegistered(SET_INSTANCE_SUB_SERVICE))
                 {
                     result = sm.ExecuteInternalService(SET_INSTANCE_SUB_SERVICE, parameters);
+                    return result;
                 }
 
                 // The attribute is located through the domain's system device extra data model,
@@ -130,14 +131,13 @@ namespace ATV71SystemCommonServices.ControlParametersServices
                 deviceNameElement = deviceNameArray[1];
                 if (deviceNameElement.Contains("'"))
                 {
-                    // The length argument is the last quote index minus one, which equals the span
-                    // between the quotes only when the first quote is at index 0, as in
-                    // "'Pump1'/>" giving "Pump1".
-                    deviceNameElement = deviceNameElement.Substring(deviceNameElement.IndexOf('\'') + 1, deviceNameElement.LastIndexOf('\'') - 1);
+                    // The span between the first and the last quote, as in "'Pump1'/>" or
+                    // " 'Pump1'/>" giving "Pump1".
+                    deviceNameElement = deviceNameElement.Substring(deviceNameElement.IndexOf('\'') + 1, deviceNameElement.LastIndexOf('\'') - deviceNameElement.IndexOf('\'') - 1);
                 }
                 else
                 {
-                    deviceNameElement = deviceNameElement.Substring(deviceNameElement.IndexOf('"') + 1, deviceNameElement.LastIndexOf('"') - 1);
+                    deviceNameElement = deviceNameElement.Substring(deviceNameElement.IndexOf('"') + 1, deviceNameElement.LastIndexOf('"') - deviceNameElement.IndexOf('"') - 1);
                 }
                 // The 16-character limit matches the truncation applied when GetControlParameters
                 // reads the tag back.
