@@ -44,6 +44,10 @@ namespace Tests
             Assert.Equal("Open Collector 12 Volts", Attribute(kernel, Eb + "Name"));
             Assert.Equal("ATV61HD11N4*", Attribute(kernel, Drive + "DisplayedReference"));
             Assert.Equal("V1.8IEXX", Attribute(kernel, Drive + "Product Version"));
+
+            Kernel withoutVersion = Load(TopologyProject);
+            Assert.Equal(new object[] { true }, Run(withoutVersion, "PS2ImportSetTopology", Topology().Replace(" ConfSoftRelease='V1.8IE12'", "")));
+            Assert.Equal(("", "VGP-7"), (Attribute(withoutVersion, Drive + "Version"), Attribute(withoutVersion, Drive + "VGP")));
         }
 
         [Theory]
@@ -105,7 +109,11 @@ namespace Tests
         [Fact]
         public void ConfigureDevicesReportsAFailedImport()
         {
-            Assert.Equal(new object[] { false }, Run(Load(ConfigurationProject), "PS2ImportConfigureDevices", ConfigurationFile("12#300#")));
+            using (TraceCapture trace = new TraceCapture())
+            {
+                Assert.Equal(new object[] { false }, Run(Load(ConfigurationProject), "PS2ImportConfigureDevices", ConfigurationFile("12#300#")));
+                Assert.Equal("SystemDeviceModule/Drive consistency on", trace.Lines.Last(line => line.Contains("consistency")));
+            }
             string repeated = "<Module ModuleSubType='16' Reference='VW3A3316' Name='Again'/>";
             Assert.Equal(new object[] { false }, Run(Load(ConfigurationProject), "PS2ImportConfigureDevices", ConfigurationFile(secondModule: repeated)));
             Kernel withoutPs2 = Load(ConfigurationProject.Replace("Drive ps2", "Drive"));

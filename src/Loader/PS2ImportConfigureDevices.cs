@@ -101,7 +101,8 @@ namespace ATV71SystemCommonServices.Loader
             int configCounter;
             string umasPath;
             IModel deviceModel;
-            IPs2ParametersManagerPort parametersManager;
+            IPs2ParametersManagerPort parametersManager = null;
+            bool consistencyDisabled = false;
 
             try
             {
@@ -123,8 +124,9 @@ namespace ATV71SystemCommonServices.Loader
                 deviceModel.GetConfiguration("RAM");
                 parametersManager = ((DeviceBrick)deviceBrick).ParametersManager as IPs2ParametersManagerPort;
                 // Consistency stays off while values are written one by one, and is turned on
-                // again only after all config sets and personalisations are stored.
+                // again after all config sets and personalisations are stored, or on a failure.
                 parametersManager.DisableConsistency();
+                consistencyDisabled = true;
 
                 string umasFile = arguments[0] as string;
                 StringReader sr = new StringReader(umasFile);
@@ -345,6 +347,7 @@ namespace ATV71SystemCommonServices.Loader
                 parametersManager.SetActiveConfiguration(Ps2ParametersManagerBrick.eConfId.RAM);
 
                 parametersManager.EnableConsistency();
+                consistencyDisabled = false;
                 parametersManager.UpdateParameters();
 
                 // Set some topological parameters that can't be configured by PowerSuite
@@ -357,6 +360,11 @@ namespace ATV71SystemCommonServices.Loader
             catch (System.Exception)
             {
                 success = false;
+                if (consistencyDisabled)
+                {
+                    parametersManager.SetActiveConfiguration(Ps2ParametersManagerBrick.eConfId.RAM);
+                    parametersManager.EnableConsistency();
+                }
             }
 
             return new object[] { success };

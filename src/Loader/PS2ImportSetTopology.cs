@@ -263,8 +263,8 @@ namespace ATV71SystemCommonServices.Loader
                     if (reader.IsStartElement() && reader.LocalName == "Device")
                     {
                         // Kept so the displayed reference and version can be worked out after all
-                        // modules are read.
-                        deviceVersion = reader.GetAttribute("ConfSoftRelease");
+                        // modules are read; a missing version is kept as an empty one.
+                        deviceVersion = reader.GetAttribute("ConfSoftRelease") ?? String.Empty;
                         importCorrect = UpdateDeviceInformationInProject(reader);
                         if (!importCorrect)
                             break;
@@ -419,7 +419,7 @@ namespace ATV71SystemCommonServices.Loader
                 // project.
                 if (reader.AttributeCount != 0)
                 {
-                    String productReference = reader.GetAttribute("Reference");
+                    String productReference = reader.GetAttribute("Reference") ?? String.Empty;
                     String productVersion = reader.GetAttribute("ConfSoftRelease");
                     String productVGP = reader.GetAttribute("ConfVGP");
                     String displayedReference = string.Empty;
@@ -469,10 +469,11 @@ namespace ATV71SystemCommonServices.Loader
 
                             foreach (string item in supportedFamilyReferences)
                             {
-                                // The same "*" to ".*" wildcard rule as the connected-drive check.
-                                // A match replaces the reference with its catalog entry, so the
-                                // wildcard pattern itself is what gets displayed.
-                                string replacedString = item.Replace("*", ".*");
+                                // The same "*" to ".*" wildcard rule as the connected-drive check,
+                                // matching the whole reference. A match replaces the reference with
+                                // its catalog entry, so the wildcard pattern itself is what gets
+                                // displayed.
+                                string replacedString = "^" + Regex.Escape(item).Replace(@"\*", ".*") + "$";
                                 var regex = new System.Text.RegularExpressions.Regex(replacedString);
                                 var result = regex.Match(productReference);
 
@@ -594,7 +595,7 @@ namespace ATV71SystemCommonServices.Loader
 
                     IAttribute productNameAttr = systemDevice.ParametersManager.GetAttribute("MDL#Topology|CFG#RsxOB1_Temp|PRM#RsxOB1_Identification|ATB#RsxOB1_Name");
                     if (productNameAttr != null
-                        && !String.IsNullOrEmpty(optionBoardModule.Name))
+                        && !String.IsNullOrEmpty(optionBoardModule.Name) && IsOptionBoardSupported(cardType))
                     {
                         // The name comes from the supported-card table, not from the file. The
                         // file's Name only has to be non-empty.
@@ -646,7 +647,7 @@ namespace ATV71SystemCommonServices.Loader
 
                     IAttribute productNameAttr = systemDevice.ParametersManager.GetAttribute("MDL#Topology|CFG#RsxOB2_Temp|PRM#RsxOB2_Identification|ATB#RsxOB2_Name");
                     if (productNameAttr != null
-                        && !String.IsNullOrEmpty(optionBoardModule.Name))
+                        && !String.IsNullOrEmpty(optionBoardModule.Name) && IsOptionBoardSupported(cardType))
                     {
                         // The name is resolved from the table through cardType. A non-numeric
                         // sub-type therefore gives the name "None".
