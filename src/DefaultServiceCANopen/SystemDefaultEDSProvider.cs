@@ -27,7 +27,7 @@ namespace DefaultServiceCANopen
             string configFilePath = kernel.GetFullAbsoluteDataPath(deviceOwner, @"./EDSProviderConfiguration.xml");
             // The config file must contain an EDSProviderServiceConfig element; without it
             // GetAttribute is called on an unpositioned reader.
-            XmlReader reader = Tools.Xml.Reading.CreateXmlReaderFromFile(kernel.FilesManager, configFilePath, true, true);
+            using XmlReader reader = Tools.Xml.Reading.CreateXmlReaderFromFile(kernel.FilesManager, configFilePath, true, true);
             reader.ReadToFollowing("EDSProviderServiceConfig");
             string EDSFilePath = reader.GetAttribute("EDSFilePath");
             reader.Close();
